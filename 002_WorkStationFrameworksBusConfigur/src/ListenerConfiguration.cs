@@ -1,0 +1,134 @@
+using WorkStation.Frameworks.Configuration.Elements;
+using System;
+using System.Linq;
+using System.Xml.Serialization;
+using WorkStation.Frameworks.Bus.Extensions;
+using WorkStation.Frameworks.Bus.Configuration.Handles;
+using Microsoft.Practices.ServiceLocation;
+using WorkStation.Frameworks.Bus.Pipeline.Handles;
+using WorkStation.Frameworks.Core.Contexts;
+
+namespace WorkStation.Frameworks.Bus.Configuration
+{
+    /// <summary>
+    /// 监听配置
+    /// </summary>
+    public class ListenerConfiguration
+        : Frameworks.Configuration.Elements.BaseConfiguration, IBusBuilder
+    {
+        #region Properties
+
+        /// <summary>
+        /// 该监听侦听的消息类型
+        /// </summary>
+        [XmlAttribute("messageType")]
+        public string MessageType { get; set; }
+        /// <summary>
+        /// 侦听终结点名称
+        /// </summary>
+        [XmlAttribute("endpointName")]
+        public string EndpointName { get; set; }
+        /// <summary>
+        /// 过滤器，用于过滤消息
+        /// </summary>
+        [XmlAttribute("filter")]
+        public string Filter { get; set; }
+        /// <summary>
+        /// 错误队列终结点名称，如果该属性设置，在处理器中就自动转发错误消息到该队列
+        /// </summary>
+        [XmlAttribute("errorQueue")]
+        public string ErrorQueue { get; set; }
+        /// <summary>
+        /// 重试队列，用于自动重试那些异常的消息
+        /// </summary>
+        [XmlAttribute("retryQueue")]
+        public string RetryQueue { get; set; }
+        /// <summary>
+        /// 是否启用
+        /// </summary>
+        [XmlAttribute("enabled")]
+        public bool Enabled { get; set; }
+        /// <summary>
+        /// 转发终结点集合
+        /// </summary>
+        [XmlElement("transferEndpoints")]
+        public  AddEndpointConfigurationCollection TransferEndpoints { get; set; }
+        /// <summary>
+        /// 实际处理器
+        /// </summary>
+        [XmlElement("handle")]
+        public BaseConfiguration Handle { get; set; }
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// 初始化监听配置实例
+        /// </summary>
+        public ListenerConfiguration()
+        {
+            TransferEndpoints = new AddEndpointConfigurationCollection();
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// 配置监听器
+        /// </summary>
+        /// <param name="bus"></param>
+        /// <returns></returns>
+        public virtual IBus Configure(IBus bus)
+        {
+            if (!Enabled)
+                return bus;
+
+            try
+            {
+                BusMessageHandle handle = null;
+                IEndpoint listenerEndpoint = null;
+                {
+                    var endpoints = DataContext.Current.GetValue<IEndpoint[]>("Endpoints", null);
+                    var errorQueueEndpoint = string.IsNullOrEmpty(ErrorQueue) ? null : endpoints.FirstOrDefault(v => v.Name.Equals(ErrorQueue));
+                    var retryQueueEndpoint = string.IsNullOrEmpty(RetryQueue) ? null : endpoints.FirstOrDefault(v => v.Name.Equals(RetryQueue));
+                    listenerEndpoint = endpoints.FirstOrDefault(v => v.Name.Equals(EndpointName));
+                    var filterCreator = BusConfigurationCompomentManager.FilterCreators.Where(v => v.CanTranslate(Filter)).FirstOrDefault();
+                    var filter = filterCreator == null ? new Pipeline.Filters.EmptyFilter() : filterCreator.CreatorFilter(Filter);
+
+                    if (TransferEndpoints != null && TransferEndpoints.EndpointConfigs.Count > 0)
+                    {
+                        var msgTargetEndpoints = TransferEndpoints.EndpointConfigs.Select(v => endpoints.FirstOrDefault(endpoint => endpoint.Name.Equals(v.Name))).ToArray();
+                        handle = new TransportHandle(Name, msgTargetEndpoints, filter) { ErrorQueueEndpoint = errorQueueEndpoint, RetryQueueEndpoint = retryQueueEndpoint };
+                    }
+                    else
+                    {
+                        handle = ServiceLocator.Current.GetInstance<Pipeline.Handles.IHandle>(Handle.Name) as BusMessageHandle;
+
+                        if (handle == null)
+                            throw new Exception("请使用从WorkStation.Frameworks.Bus.BusMessageHandle继承的处理器");
+
+                        handle.ErrorQueueEndpoint = errorQueueEndpoint;
+                        handle.RetryQueueEndpoint = retryQueueEndpoint;
+                        handle.Filter = filter;
+                        handle.Name = Name;
+                    }
+                }
+
+                if (handle.RetryQueueEndpoint != null)
+                    bus.Listen<ErrorMessage>(handle.RetryQueueEndpoint, new RetryHandle(string.Format("{0}_RetryHandle", handle.Name)));
+
+                bus.Listen(listenerEndpoint, MessageType, handle);
+            }
+            catch (Exception ex)
+            {
+                throw new BusConfigurationException("监听设置初始化异常，具体参见内部异常。", ex);
+            }
+
+            return bus;
+        }
+
+        #endregion
+    }
+}
