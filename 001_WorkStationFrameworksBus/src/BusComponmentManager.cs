@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WorkStation.Frameworks.Core;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using WorkStation.Frameworks.Bus.Msmq;
 
 namespace WorkStation.Frameworks.Bus

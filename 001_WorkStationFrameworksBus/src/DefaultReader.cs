@@ -1,6 +1,5 @@
 using WorkStation.Frameworks.Core;
-using WorkStation.Frameworks.Core.Repositories;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Transactions;
 
 namespace WorkStation.Frameworks.Bus

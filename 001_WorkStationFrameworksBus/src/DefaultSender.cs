@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WorkStation.Frameworks.Core;
-using WorkStation.Frameworks.Core.Repositories;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace WorkStation.Frameworks.Bus
 {

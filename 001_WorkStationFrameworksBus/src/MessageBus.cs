@@ -2,16 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using WorkStation.Frameworks.Bus.Extensions;
 using WorkStation.Frameworks.Bus.Pipeline;
 using WorkStation.Frameworks.Bus.Pipeline.Handles;
-using WorkStation.Frameworks.Bus.Events.BusEvents;
-using WorkStation.Frameworks.Bus.Pipeline.Events.PipelineEvents;
+using static WorkStation.Frameworks.Bus.Events.BusEvents;
+using static WorkStation.Frameworks.Bus.Pipeline.Events.PipelineEvents;
 using WorkStation.Frameworks.Bus.Pipeline.Modules;
 using WorkStation.Frameworks.Core;
-using WorkStation.Frameworks.Core.Utility;
 
 namespace WorkStation.Frameworks.Bus
 {

@@ -21,7 +21,7 @@ namespace WorkStation.Frameworks.Bus.Configuration
                 {
                     _FILTERCREATORS = Core.MethodPipeline<IEnumerable<IFilterCreator>>
                             .Wrap(
-                                () => Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetAllInstances<IFilterCreator>())
+                                () => CommonServiceLocator.ServiceLocator.Current.GetAllInstances<IFilterCreator>())
                             .Final((args, res) =>
                             {
                                 if (res.InnerException != null || res.Result.Count() == 0)

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using WorkStation.Frameworks.Bus.Extensions;
 using WorkStation.Frameworks.Bus.Configuration.Handles;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using WorkStation.Frameworks.Bus.Pipeline.Handles;
 using WorkStation.Frameworks.Core.Contexts;
 

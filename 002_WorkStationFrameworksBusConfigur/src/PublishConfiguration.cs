@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Xml.Serialization;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using WorkStation.Frameworks.Bus.Extensions;
 using WorkStation.Frameworks.Bus.Configuration.Handles;
 using WorkStation.Frameworks.Bus.Pipeline.Handles;

@@ -5,7 +5,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Xml.Serialization;
 using WorkStation.Frameworks.Bus.Configuration;
-using WorkStation.Frameworks.Bus.Network;
 using WorkStation.Frameworks.Bus.Pipeline;
 using WorkStation.Frameworks.Configuration.Elements;
 using WorkStation.Frameworks.Core.Contexts;

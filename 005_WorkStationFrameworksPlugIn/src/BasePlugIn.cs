@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using WorkStation.Frameworks.Core;
 using WorkStation.Frameworks.PlugIn.SetupHandle;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace WorkStation.Frameworks.PlugIn
 {

@@ -7,10 +7,9 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Xml;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Xml.Linq;
 using WorkStation.Frameworks.Core;
-using WorkStation.Frameworks.Core.Logging;
 using WorkStation.Frameworks.Configuration;
 
 namespace WorkStation.Frameworks.PlugIn
@@ -35,7 +34,7 @@ namespace WorkStation.Frameworks.PlugIn
         /// <summary>
         /// 初始化默认插件查找实现
         /// </summary>
-        public DefaultPlugInFinder() : this(PlugInManager.PlugInPlatformType == PlugInManager.PlugInPlatformTypeEnum.Win ? "PlugIns" : @"bin\PlugIns")
+        public DefaultPlugInFinder() : this(PlugInManager.PlugInPlatformType == PlugInManager.PlugInPlatformTypeEnum.Windows ? "PlugIns" : @"bin\PlugIns")
         {
 
         }

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using WorkStation.Frameworks.Core.Logging;
 using WorkStation.Frameworks.Core;
 
 namespace WorkStation.Frameworks.PlugIn

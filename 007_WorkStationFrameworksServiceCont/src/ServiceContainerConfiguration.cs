@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using System.Linq;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Reflection;
 
 namespace WorkStation.Frameworks.ServiceContainer

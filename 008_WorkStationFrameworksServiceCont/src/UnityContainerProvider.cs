@@ -1,8 +1,9 @@
 using System;
 using System.Configuration;
 using System.IO;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Practices.Unity.Configuration;
 
 namespace WorkStation.Frameworks.ServiceContainer.Unity

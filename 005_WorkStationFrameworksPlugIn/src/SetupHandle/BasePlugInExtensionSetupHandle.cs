@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using WorkStation.Frameworks.Core.Logging;
 using WorkStation.Frameworks.Core;
 
 namespace WorkStation.Frameworks.PlugIn.SetupHandle

@@ -28,4 +28,11 @@ namespace WorkStation.Frameworks.PlugIn.SetupHandle
     {
         string PlugInName { get; set; }
     }
+
+    /// <summary>
+    /// Setup handle run for every plug-in, before the private ones.
+    /// </summary>
+    public interface IPlugInGlobalSetupHandle : IPlugInSetupHandle
+    {
+    }
 }
