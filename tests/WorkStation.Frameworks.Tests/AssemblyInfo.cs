@@ -1,0 +1,4 @@
+using Xunit;
+
+// The library keeps its state in statics (ServiceLocator, ConfigurationManager, PlugInManager).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
