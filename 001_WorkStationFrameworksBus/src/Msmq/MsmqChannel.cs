@@ -89,7 +89,6 @@ namespace WorkStation.Frameworks.Bus.Msmq
         protected virtual MessageQueue GetQueue()
         {
             var queue = new MessageQueue(Endpoint.Address);
-            queue.DefaultPropertiesToSend.Recoverable = true;
             if (Endpoint.FormatterConfig != null)
             {
                 queue.Formatter = Endpoint.FormatterConfig.GetMessageFormatter();
