@@ -83,10 +83,11 @@ namespace WorkStation.Frameworks.PlugIn
             //允许写入连接字符串
             var type = ConfigurationManager.ConnectionStrings.GetType().BaseType;
             // Connection strings from the application configuration are read-only; the private
-            // flag on the base collection type is cleared to allow adding entries.
+            // flag on the base collection type is cleared to allow adding entries. Mono's
+            // collection has no such field (and is writable), so a missing field is skipped.
             var field = type.GetField("bReadOnly", BindingFlags.NonPublic | BindingFlags.Instance |
                                                    BindingFlags.GetField | BindingFlags.ExactBinding);
-            field.SetValue(ConfigurationManager.ConnectionStrings, false);
+            if (field != null) field.SetValue(ConfigurationManager.ConnectionStrings, false);
 
             if (!string.IsNullOrEmpty(this.Descriptor.ConfigFileName))
             {
@@ -99,7 +100,7 @@ namespace WorkStation.Frameworks.PlugIn
             }
 
             // Read-only is restored so the rest of the application sees the usual behaviour.
-            field.SetValue(ConfigurationManager.ConnectionStrings, true);
+            if (field != null) field.SetValue(ConfigurationManager.ConnectionStrings, true);
 
             //全局安装处理
             try

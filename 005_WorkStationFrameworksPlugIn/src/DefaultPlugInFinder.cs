@@ -44,9 +44,9 @@ namespace WorkStation.Frameworks.PlugIn
         /// <param name="plugInFolder">插件文件夹路径</param>
         public DefaultPlugInFinder(string plugInFolder)
         {
-            // BaseDirectory normally ends with a separator, so plain concatenation gives e.g.
-            // "...\app\" + "PlugIns"; the folder argument must not start with a separator.
-            this.PlugInFolder = AppDomain.CurrentDomain.BaseDirectory + plugInFolder;
+            // BaseDirectory need not end with a separator (a child AppDomain under Mono), so the
+            // two are joined with Path.Combine; the folder argument must not start with a separator.
+            this.PlugInFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, plugInFolder);
             this.PlugInRelativePath = plugInFolder;
             this.PlugInDescriptorFileName = "PlugInConfig.xml";
         }
@@ -127,7 +127,9 @@ namespace WorkStation.Frameworks.PlugIn
             WorkStation.Frameworks.Configuration.ConfigurationManager.ConfigurationChanged += (configName) => 
             {
                 // On a change the cached descriptor is replaced, and a loaded plug-in gets the new
-                // descriptor object; its assemblies and Config are not reloaded.
+                // descriptor object; its assemblies and Config are not reloaded. Other
+                // configuration files are not descriptors and are left alone.
+                if (!PlugInManager.PlugInDescriptorCollection.ContainsKey(configName)) return;
                 PlugInManager.PlugInDescriptorCollection[configName] = WorkStation.Frameworks.Configuration.ConfigurationManager.GetConfiguration<PlugInDescriptor>(configName);
 
                 BasePlugIn plugIn = null;
