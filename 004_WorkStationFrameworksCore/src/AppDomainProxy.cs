@@ -42,7 +42,7 @@ namespace WorkStation.Frameworks.Core
             var aaas = from v in AppDomain.CurrentDomain.GetAssemblies() 
                        select v.GetTypes().FirstOrDefault(i=>i.GetInterface(typeof(TInterface).FullName) == typeof(TInterface));
             
-          return func(Activator.CreateInstance(aaas.FirstOrDefault()) as TInterface);
+          return func(Activator.CreateInstance(aaas.FirstOrDefault(v => v != null)) as TInterface);
         }
         public delegate void CallMethodHandle(MethodArgsEntity entity);
     }

@@ -36,7 +36,9 @@ namespace WorkStation.Frameworks.Core.Data.Linq
                 }
             }
 
-            return base.VisitParameter(node);
+            // A parameter of the right lambda becomes the left parameter at the same position.
+            int index = _right.Parameters.IndexOf(node);
+            return index >= 0 ? _parameters[index] : base.VisitParameter(node);
         }
 
         public LambdaExpression ComposeExpression()
