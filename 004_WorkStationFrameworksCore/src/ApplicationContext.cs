@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Remoting.Messaging;
+using System.Runtime.Serialization;
 using System.Web;
 
 namespace WorkStation.Frameworks.Core
@@ -9,6 +10,7 @@ namespace WorkStation.Frameworks.Core
     /// In ASP.NET the context is kept in session state, otherwise in the remoting CallContext.
     /// ILogicalThreadAffinative lets that CallContext entry flow with the logical call.
     /// </summary>
+    [Serializable]
     public class ApplicationContext : Dictionary<string, object>,
                                       ILogicalThreadAffinative,
                                       IDisposable
@@ -18,6 +20,9 @@ namespace WorkStation.Frameworks.Core
         private ApplicationContext()
         {
 
+        }
+        protected ApplicationContext(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
         }
         /// <summary>
         /// ApplicationContext实例

@@ -63,9 +63,7 @@ namespace WorkStation.Frameworks.Tests
         public void ApplicationContextPerCallContextAndPerSession()
         {
             // Under Mono the first HttpRequest switches System.Configuration to web.config for the
-            // whole domain, so the session part runs in a domain of its own. It runs first: once the
-            // call context holds an ApplicationContext, which is not serializable, cross-domain calls
-            // from this thread fail.
+            // whole domain, so the session part runs in a domain of its own.
             var domain = AppDomain.CreateDomain("core-session", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
@@ -94,6 +92,17 @@ namespace WorkStation.Frameworks.Tests
             Assert.Same(mine, flowed);
             Assert.NotNull(own);
             Assert.NotSame(mine, own);
+
+            // It flows with a call from this thread into another domain.
+            domain = AppDomain.CreateDomain("core-flow", null, AppDomain.CurrentDomain.SetupInformation);
+            domain.DoCallBack(Flowed);
+            Assert.Equal(true, domain.GetData("core.flowed"));
+            AppDomain.Unload(domain);
+        }
+
+        private static void Flowed()
+        {
+            AppDomain.CurrentDomain.SetData("core.flowed", CallContext.GetData(ApplicationContext.ContextKey) is ApplicationContext);
         }
 
         private static void OnePerSession()
