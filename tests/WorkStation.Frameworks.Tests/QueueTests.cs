@@ -6,6 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
+using Common.Logging;
+using Common.Logging.Simple;
 using WorkStation.Frameworks.Bus;
 using WorkStation.Frameworks.Bus.Configuration;
 using WorkStation.Frameworks.Bus.Extensions;
@@ -102,6 +104,8 @@ namespace WorkStation.Frameworks.Tests
         [Fact]
         public void ListenerHandlesQueuedMessagesUntilReset()
         {
+            var log = new CapturingLoggerFactoryAdapter();
+            LogManager.Adapter = log;
             var tx = Queue(true);
             var plain = Queue(false, false);
             var handled = new BlockingCollection<int>();
@@ -127,6 +131,8 @@ namespace WorkStation.Frameworks.Tests
 
             Assert.Equal(new[] { 1, 2, 3 }, got.OrderBy(v => v));
             bus.Reset();
+            // Each received message is also raised as an OnReceiveMessageEvent and logged.
+            Assert.Contains(log.LoggerEvents, v => v.Level == LogLevel.Info && v.RenderedMessage.Contains(tx.Name));
             Send(tx, new Order { Amount = 4 });
             Assert.Equal(4, ((Order)new DefaultReader().ReadMessage(tx)).Amount);
         }
