@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-
 namespace WorkStation.Frameworks.Bus
 {
     public interface IEndpoint
@@ -20,36 +17,5 @@ namespace WorkStation.Frameworks.Bus
         Transaction GetTransaction();
 
         bool IsAlertForMaxMessageCount();
-    }
-
-    public interface IChannel : IDisposable
-    {
-        IEndpoint Endpoint { get; set; }
-
-        void WriterMessage(object msg);
-
-        object ReadMessage();
-    }
-
-    public interface ITransaction
-    {
-        void Commit();
-    }
-
-    public interface ISender
-    {
-        void SendMessage(List<IEndpoint> endpoints, BusActionContext context);
-    }
-
-    public interface IReader
-    {
-        object ReadMessage(IEndpoint endpoint);
-    }
-
-    public interface IEndpointAddressTranslator
-    {
-        IEndpoint TranslateToEndpoint(string setting);
-
-        string TranslateToSetting(IEndpoint endpoint);
     }
 }

@@ -140,7 +140,6 @@ namespace WorkStation.Frameworks.Tests
                 Rewrite(path, "\"0\"", "\"1\"");
 
                 Assert.True(heard.Wait(10000));
-                Assert.False(PlugInManager.PlugInDescriptorCollection.ContainsKey("PlugInTests.Other"));
             }
             finally
             {

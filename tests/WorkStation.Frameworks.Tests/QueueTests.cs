@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
+using System.Xml.Linq;
 using Common.Logging;
 using Common.Logging.Simple;
 using WorkStation.Frameworks.Bus;
@@ -221,6 +222,12 @@ namespace WorkStation.Frameworks.Tests
             var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Configs/bus.config");
             var deadline = DateTime.Now.AddSeconds(30);
             while (!File.ReadAllText(file).Contains("_busB_Endpoint") && DateTime.Now < deadline) Thread.Sleep(200);
+            // The subscription is saved to the file, not only to the cached configuration.
+            var saved = XDocument.Load(file).Descendants().First(v => v.Name.LocalName == "bus" && (string)v.Attribute("name") == "busA").Descendants().ToList();
+            var listener = saved.Single(v => v.Name.LocalName == "listener" && ((string)v.Attribute("name")).EndsWith("_busB"));
+            Assert.Equal("published", (string)listener.Attribute("endpointName"));
+            Assert.Contains(saved, v => v.Name.LocalName == "endpoint" && (string)v.Attribute("name") == (string)listener.Attribute("name") + "_Endpoint"
+                && ((string)v.Attribute("setting")).Contains("ws_b_inbox"));
 
             busA.Reset();
             Configuration("busA").Configure(busA);

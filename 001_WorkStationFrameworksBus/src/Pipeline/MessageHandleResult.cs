@@ -36,4 +36,18 @@ namespace WorkStation.Frameworks.Bus.Pipeline
 
         public Dictionary<string, string> Extends { get; set; }
     }
+
+    public class SuccessMessageHandleResult : MessageHandleResult
+    {
+        public SuccessMessageHandleResult(object msg)
+            : base(msg)
+        {
+        }
+
+        public SuccessMessageHandleResult(object msg, string text)
+            : base(msg)
+        {
+            Text = text;
+        }
+    }
 }

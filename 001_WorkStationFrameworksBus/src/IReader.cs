@@ -1,0 +1,7 @@
+namespace WorkStation.Frameworks.Bus
+{
+    public interface IReader
+    {
+        object ReadMessage(IEndpoint endpoint);
+    }
+}
