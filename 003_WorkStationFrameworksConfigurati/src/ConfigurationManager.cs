@@ -52,21 +52,25 @@ namespace WorkStation.Frameworks.Configuration
 
         /// <summary>
         /// Raising events is turned off while the cached object is dropped and listeners run, so
-        /// writes made by a handler do not re-enter this method.
+        /// writes made by a handler do not re-enter this method. Calls for one watcher run one
+        /// after the other, so one call's "off" cannot land after another's "on".
         /// </summary>
         private static void Watcher_Changed(object sender, FileSystemEventArgs e)
         {
             object config = null;
             FileSystemWatcher watcher = sender as FileSystemWatcher;
-            watcher.EnableRaisingEvents = false;
-            string configurationName = _FILE_WATCHERS[watcher];
-            // Only the cache entry is removed; the next GetConfiguration call reloads the file.
-            _CONFIGS.TryRemove(configurationName, out config);
-            if (ConfigurationChanged != null)
+            lock (watcher)
             {
-                ConfigurationChanged(configurationName);
+                watcher.EnableRaisingEvents = false;
+                string configurationName = _FILE_WATCHERS[watcher];
+                // Only the cache entry is removed; the next GetConfiguration call reloads the file.
+                _CONFIGS.TryRemove(configurationName, out config);
+                if (ConfigurationChanged != null)
+                {
+                    ConfigurationChanged(configurationName);
+                }
+                watcher.EnableRaisingEvents = true;
             }
-            watcher.EnableRaisingEvents = true;
         }
 
         /// <summary>

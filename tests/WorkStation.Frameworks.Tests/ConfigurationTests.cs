@@ -52,16 +52,13 @@ namespace WorkStation.Frameworks.Tests
                 Assert.Throws<Exception>(() => ConfigurationManager.SaveConfigurationToFile(new CoreTestConfig()));
                 Assert.Throws<Exception>(() => ConfigurationManager.GetConfiguration<CoreTestConfig>("core.none"));
 
-                // Rewritten in place with one write, so the watcher sees a single change: under Mono a
-                // truncate-and-write runs the handler twice at once, which can leave the watcher off.
-                byte[] bytes = Encoding.UTF8.GetBytes(original.Replace("\"one\"", "\"six\""));
-                Assert.Equal("six", ReadAfterChange(() =>
+                // Under Mono one File.WriteAllText (truncate, then write) runs the handler twice at once;
+                // every later rewrite must still be seen.
+                for (int i = 0; i < 5; i++)
                 {
-                    using (var stream = new FileStream(path, FileMode.Open, FileAccess.Write))
-                    {
-                        stream.Write(bytes, 0, bytes.Length);
-                    }
-                }).Value);
+                    string value = "v" + i;
+                    Assert.Equal(value, ReadAfterChange(() => File.WriteAllText(path, original.Replace("\"one\"", "\"" + value + "\""))).Value);
+                }
 
                 config = ConfigurationManager.GetConfiguration<CoreTestConfig>();
                 config.Value = "two";
