@@ -7,7 +7,8 @@ using System.Web;
 namespace WorkStation.Frameworks.Core
 {
     /// <summary>
-    /// In ASP.NET the context is kept in session state, otherwise in the remoting CallContext.
+    /// Where the request has session state the context is kept there, otherwise in the remoting
+    /// CallContext.
     /// ILogicalThreadAffinative lets that CallContext entry flow with the logical call.
     /// </summary>
     [Serializable]
@@ -31,7 +32,7 @@ namespace WorkStation.Frameworks.Core
         {
             get
             {
-                if (HttpContext.Current != null)
+                if (HttpContext.Current != null && HttpContext.Current.Session != null)
                 {
                     // One global lock makes the check-and-create step atomic, so two concurrent
                     // requests of one session share a single instance.

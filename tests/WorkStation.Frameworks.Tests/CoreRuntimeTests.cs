@@ -4,6 +4,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Text;
 using System.Threading;
 using System.Web;
+using System.Web.Hosting;
 using System.Web.SessionState;
 using WorkStation.Frameworks.Core;
 using WorkStation.Frameworks.Core.Contexts;
@@ -25,8 +26,93 @@ namespace WorkStation.Frameworks.Tests
         }
     }
 
+    /// <summary>
+    /// Counts the requests of one session in ApplicationContext.Current.
+    /// </summary>
+    public class ContextCountHandler : IHttpHandler, IRequiresSessionState
+    {
+        public bool IsReusable
+        {
+            get { return true; }
+        }
+
+        public void ProcessRequest(HttpContext context)
+        {
+            var current = ApplicationContext.Current;
+            current["count"] = current.ContainsKey("count") ? (int)current["count"] + 1 : 1;
+            context.Response.Write("count=" + current["count"]);
+        }
+    }
+
+    /// <summary>
+    /// Lives in the ASP.NET application's domain and runs one request there, sending the session
+    /// cookie back as a browser does.
+    /// </summary>
+    public class AspNetHost : MarshalByRefObject
+    {
+        public string Get(ref string cookie)
+        {
+            var output = new StringWriter();
+            var request = new CookieWorkerRequest(cookie, output);
+            HttpRuntime.ProcessRequest(request);
+            Assert.True(request.Done.WaitOne(10000));
+            cookie = request.SetCookie ?? cookie;
+            return output.ToString();
+        }
+
+        private class CookieWorkerRequest : SimpleWorkerRequest
+        {
+            private readonly string _cookie;
+            public readonly ManualResetEvent Done = new ManualResetEvent(false);
+            public string SetCookie;
+
+            public CookieWorkerRequest(string cookie, TextWriter output) : base("count.axd", null, output)
+            {
+                _cookie = cookie;
+            }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                return index == HeaderCookie ? _cookie : base.GetKnownRequestHeader(index);
+            }
+
+            public override void SendKnownResponseHeader(int index, string value)
+            {
+                if (index == HeaderSetCookie) SetCookie = value.Split(';')[0];
+                base.SendKnownResponseHeader(index, value);
+            }
+
+            public override void EndOfRequest()
+            {
+                base.EndOfRequest();
+                Done.Set();
+            }
+        }
+    }
+
     public class CoreRuntimeTests
     {
+        [Fact]
+        public void HttpModuleKeepsOneApplicationContextPerSession()
+        {
+            // A small application folder: web.config registers the module and the handler.
+            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AspNetApp");
+            Directory.CreateDirectory(Path.Combine(dir, "bin"));
+            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+                File.Copy(file, Path.Combine(dir, "bin", Path.GetFileName(file)), true);
+            File.WriteAllText(Path.Combine(dir, "web.config"), @"<configuration><system.web>
+  <sessionState mode=""InProc"" />
+  <httpModules><add name=""context"" type=""WorkStation.Frameworks.Core.ApplicationContextHttpModule, WorkStation.Frameworks.Core"" /></httpModules>
+  <httpHandlers><add verb=""*"" path=""count.axd"" type=""WorkStation.Frameworks.Tests.ContextCountHandler, WorkStation.Frameworks.Tests"" /></httpHandlers>
+</system.web></configuration>");
+
+            var host = (AspNetHost)ApplicationHost.CreateApplicationHost(typeof(AspNetHost), "/", dir);
+            string cookie = null, other = null;
+            Assert.Equal("count=1", host.Get(ref cookie));
+            Assert.Equal("count=2", host.Get(ref cookie));
+            Assert.Equal("count=1", host.Get(ref other));
+        }
+
         private static void Remember(MethodArgsEntity entity)
         {
             AppDomain.CurrentDomain.SetData("core.called", entity.Args["x"]);
@@ -60,21 +146,8 @@ namespace WorkStation.Frameworks.Tests
         }
 
         [Fact]
-        public void ApplicationContextPerCallContextAndPerSession()
+        public void ApplicationContextPerCallContext()
         {
-            // Under Mono the first HttpRequest switches System.Configuration to web.config for the
-            // whole domain, so the session part runs in a domain of its own.
-            var domain = AppDomain.CreateDomain("core-session", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                domain.DoCallBack(OnePerSession);
-                Assert.Equal(true, domain.GetData("core.session"));
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
-
             var mine = ApplicationContext.Current;
             Assert.Same(mine, ApplicationContext.Current);
 
@@ -94,7 +167,7 @@ namespace WorkStation.Frameworks.Tests
             Assert.NotSame(mine, own);
 
             // It flows with a call from this thread into another domain.
-            domain = AppDomain.CreateDomain("core-flow", null, AppDomain.CurrentDomain.SetupInformation);
+            var domain = AppDomain.CreateDomain("core-flow", null, AppDomain.CurrentDomain.SetupInformation);
             domain.DoCallBack(Flowed);
             Assert.Equal(true, domain.GetData("core.flowed"));
             AppDomain.Unload(domain);
@@ -103,30 +176,6 @@ namespace WorkStation.Frameworks.Tests
         private static void Flowed()
         {
             AppDomain.CurrentDomain.SetData("core.flowed", CallContext.GetData(ApplicationContext.ContextKey) is ApplicationContext);
-        }
-
-        private static void OnePerSession()
-        {
-            var first = NewSessionContext();
-            HttpContext.Current = first;
-            var session = ApplicationContext.Current;
-            Assert.Same(session, first.Session[ApplicationContext.ContextKey]);
-            Assert.Same(session, ApplicationContext.Current);
-            Assert.Null(CallContext.GetData(ApplicationContext.ContextKey));
-
-            HttpContext.Current = NewSessionContext();
-            Assert.NotSame(session, ApplicationContext.Current);
-            HttpContext.Current = null;
-            AppDomain.CurrentDomain.SetData("core.session", true);
-        }
-
-        private static HttpContext NewSessionContext()
-        {
-            var context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
-            var session = new HttpSessionStateContainer(Guid.NewGuid().ToString(), new SessionStateItemCollection(),
-                new HttpStaticObjectsCollection(), 10, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
-            SessionStateUtility.AddHttpSessionStateToContext(context, session);
-            return context;
         }
 
         [Fact]
