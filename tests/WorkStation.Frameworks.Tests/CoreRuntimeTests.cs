@@ -236,6 +236,9 @@ namespace WorkStation.Frameworks.Tests
             var assembly = CompileHelper.CompileAssembly("public class CoreDyn { public int Twice(int v) { return v * 2; } }", new[] { "System.dll" });
             dynamic dyn = Activator.CreateInstance(assembly.GetType("CoreDyn"));
             Assert.Equal(42, (int)dyn.Twice(21));
+            // A compile error is reported with the compiler's own message.
+            var error = Assert.ThrowsAny<Exception>(() => CompileHelper.CompileAssembly("public class CoreBad { int Twice() { return \"x\"; } }", new[] { "System.dll" }));
+            Assert.Contains("CS0029", error.Message);
         }
     }
 }

@@ -63,6 +63,7 @@ namespace WorkStation.Frameworks.Tests
             Assert.False("1.5".IsInteger());
             Assert.True("a.b@c.com".IsEmail());
             Assert.False("a.b.com".IsEmail());
+            Assert.False("mail a.b@c.com now".IsEmail());
 
             foreach (string key in new[] { "ab", "abcdefghijk" })
             {

@@ -20,7 +20,11 @@ namespace WorkStation.Frameworks.Core.Extensions
                 stream = file.InputStream;
 
                 bytes = new byte[file.ContentLength];
-                stream.Read(bytes, 0, file.ContentLength);
+                int read = 0, count;
+                while (read < file.ContentLength && (count = stream.Read(bytes, read, file.ContentLength - read)) > 0)
+                {
+                    read += count;
+                }
 
             }
             catch (Exception ex)

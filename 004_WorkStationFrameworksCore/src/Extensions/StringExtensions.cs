@@ -61,7 +61,7 @@ namespace WorkStation.Frameworks.Core.Extensions
         /// </summary>
         public static bool IsEmail(this string sText)
         {
-            if (Regex.IsMatch(sText, @"\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*"))
+            if (Regex.IsMatch(sText, @"^\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$"))
             {
                 return true;
             }

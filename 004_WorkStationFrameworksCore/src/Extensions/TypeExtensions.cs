@@ -18,7 +18,7 @@ namespace WorkStation.Frameworks.Core.Extensions
         {
             List<Type> ls = new List<Type>();
             ls.Add(type);
-            if (type.BaseType != typeof(object))
+            if (type.BaseType != typeof(object) && type.BaseType != null)
             {
                 ls.AddRange(GetAllBaseType(type.BaseType));
             }

@@ -27,7 +27,7 @@ namespace WorkStation.Frameworks.Core.Reflection
         public static TObject CreateObject<TObject>(string typeName) where TObject : class
         {
             TObject _object = null;
-            _object = GetAssemblyByType(typeName).CreateInstance(typeName) as TObject;
+            _object = GetAssemblyByType(typeName)?.CreateInstance(typeName) as TObject;
             return _object;
         }
 
@@ -39,7 +39,7 @@ namespace WorkStation.Frameworks.Core.Reflection
         public static TObject CreateObject<TObject>(string typeName, params object[] parameters) where TObject : class
         {
             TObject _object = null;
-            _object = GetAssemblyByType(typeName).CreateInstance(typeName, true, BindingFlags.CreateInstance, null, parameters, null, null) as TObject;
+            _object = GetAssemblyByType(typeName)?.CreateInstance(typeName, true, BindingFlags.CreateInstance, null, parameters, null, null) as TObject;
             return _object;
         }
 

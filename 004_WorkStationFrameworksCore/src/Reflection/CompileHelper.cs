@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Microsoft.CSharp;
 using System.CodeDom.Compiler;
 using System.Reflection;
@@ -17,6 +19,10 @@ namespace WorkStation.Frameworks.Core.Reflection
             CSharpCodeProvider cs = new CSharpCodeProvider();
             CompilerParameters cp = new CompilerParameters(assemblyNames);
             CompilerResults cr = cs.CompileAssemblyFromSource(cp, sourceCode);
+            if (cr.Errors.HasErrors)
+            {
+                throw new Exception(string.Join(Environment.NewLine, cr.Errors.Cast<CompilerError>()));
+            }
             return cr.CompiledAssembly;
         }
     }

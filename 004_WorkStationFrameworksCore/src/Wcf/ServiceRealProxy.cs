@@ -53,10 +53,8 @@ namespace WorkStation.Frameworks.Core.Wcf
             }
             catch (Exception ex)
             {
-                if (ex.InnerException is CommunicationException || ex.InnerException is TimeoutException)
-                {
-                    ((ICommunicationObject)t).Abort();
-                }
+                // Whatever the inner exception, the channel is released.
+                ((ICommunicationObject)t).Abort();
                 if (ex.InnerException != null)
                 {
                     returnMessage = new ReturnMessage(ex.InnerException, callMessage);

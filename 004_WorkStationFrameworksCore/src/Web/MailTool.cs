@@ -36,10 +36,12 @@ namespace WorkStation.Frameworks.Core.Web
         /// <returns>发送成功则返回True加上分割符号，否则返回False附加错误异常信息</returns>
         public string SendExternalMail(string[] SendTo, string[] CopyTo, string[] BlindCopyTo, string Subject, string Body, Hashtable fileTable)
         {
+            MailMessage msg = null;
+            SmtpClient mailClient = null;
             try
             {
                 //设置发送包
-                MailMessage msg = new MailMessage();
+                msg = new MailMessage();
 
                 //收件人
                 if (SendTo != null && SendTo.Length > 0)
@@ -86,7 +88,7 @@ namespace WorkStation.Frameworks.Core.Web
                 }
 
                 //设置SMTP服务器
-                SmtpClient mailClient = new SmtpClient(SmtpServer)
+                mailClient = new SmtpClient(SmtpServer)
                 {
                     EnableSsl = true,
                     DeliveryMethod = SmtpDeliveryMethod.Network,
@@ -94,16 +96,23 @@ namespace WorkStation.Frameworks.Core.Web
                 };
                 //发送
                 mailClient.Send(msg);
-
-                //释放附件
-                foreach (Attachment attachment in msg.Attachments)
-                {
-                    attachment.Dispose();
-                }
             }
             catch (Exception ex)
             {
                 return "FALSE^" + ex.ToString();
+            }
+            finally
+            {
+                //释放附件
+                if (msg != null)
+                {
+                    foreach (Attachment attachment in msg.Attachments)
+                    {
+                        attachment.Dispose();
+                    }
+                    msg.Dispose();
+                }
+                if (mailClient != null) mailClient.Dispose();
             }
             return "TRUE^";
         }
