@@ -41,8 +41,8 @@ namespace WorkStation.Frameworks.PlugIn
             }
             catch (Exception ex)
             {
-                // throw ex resets the stack trace of the existing PlugInException.
-                if (ex is PlugInException) throw ex;
+                // throw keeps the stack trace of the existing PlugInException.
+                if (ex is PlugInException) throw;
 
                 throw new PlugInException("插件安装异常，详见内部异常", ex);
             }
@@ -89,18 +89,23 @@ namespace WorkStation.Frameworks.PlugIn
                                                    BindingFlags.GetField | BindingFlags.ExactBinding);
             if (field != null) field.SetValue(ConfigurationManager.ConnectionStrings, false);
 
-            if (!string.IsNullOrEmpty(this.Descriptor.ConfigFileName))
+            try
             {
-                ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
-                fileMap.ExeConfigFilename = finder.PlugInFolder + Descriptor.BinPath + @"\" + Descriptor.ConfigFileName;
-                this.Config = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
-                // Plug-in connection strings are merged into the global collection; a name already
-                // present makes Add throw, leaving the collection writable.
-                this.Config.ConnectionStrings.ConnectionStrings.Cast<ConnectionStringSettings>().ToList().ForEach(ConfigurationManager.ConnectionStrings.Add);
+                if (!string.IsNullOrEmpty(this.Descriptor.ConfigFileName))
+                {
+                    ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
+                    fileMap.ExeConfigFilename = finder.PlugInFolder + Descriptor.BinPath + @"\" + Descriptor.ConfigFileName;
+                    this.Config = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
+                    // Plug-in connection strings are merged into the global collection; a name already
+                    // present makes Add throw.
+                    this.Config.ConnectionStrings.ConnectionStrings.Cast<ConnectionStringSettings>().ToList().ForEach(ConfigurationManager.ConnectionStrings.Add);
+                }
             }
-
-            // Read-only is restored so the rest of the application sees the usual behaviour.
-            if (field != null) field.SetValue(ConfigurationManager.ConnectionStrings, true);
+            finally
+            {
+                // Read-only is restored, also when Add throws, so the rest of the application sees the usual behaviour.
+                if (field != null) field.SetValue(ConfigurationManager.ConnectionStrings, true);
+            }
 
             //全局安装处理
             try

@@ -101,7 +101,7 @@ namespace WorkStation.Frameworks.PlugIn
                                                                                  Enabled = xml.Element("Enabled").Change(v => Convert.ToBoolean(v.Value)),
                                                                                  Title = xml.Element("Title").Change(v => v.Value),
                                                                                  ConfigFileName = xml.Element("ConfigFileName").Change(v => v.Value),
-                                                                                 Extensions = xml.Element("Extensions").Elements("PlugInExtension").Select
+                                                                                 Extensions = xml.Elements("Extensions").Elements("PlugInExtension").Select
                                                                                                     (e => new PlugInExtension
                                                                                                           {
                                                                                                               ExtensionPoint = e.Element("ExtensionPoint").Change(v => v.Value),

@@ -78,7 +78,7 @@ namespace WorkStation.Frameworks.PlugIn
                 if (AssemblyFullNameCache.TryGetValue(args.Name, out assembly))
                     return assembly;
 
-                if(AssemblyNameCache.TryGetValue(args.Name, out assembly))
+                if(AssemblyNameCache.TryGetValue(new AssemblyName(args.Name).Name, out assembly))
                     return assembly;
 
                 return assembly;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using CommonServiceLocator;
@@ -53,6 +54,11 @@ namespace WorkStation.Frameworks.Tests
             var connection = plugIn.Config.ConnectionStrings.ConnectionStrings["TestPlugInDb"];
             Assert.Equal(connection.ConnectionString, System.Configuration.ConfigurationManager.ConnectionStrings["TestPlugInDb"].ConnectionString);
             Assert.Same(plugIn, PlugInManager.GetPlugInByExtensionPoint("ServiceContainer").Single());
+            // A descriptor without an Extensions element has none.
+            Assert.Empty(PlugInManager.PlugInDescriptorCollection["DisabledPlugIn"].Extensions);
+            // A dependency asked for under another version resolves to the loaded assembly of that name.
+            var otherVersion = new AssemblyName(plugIn.GetType().Assembly.FullName) { Version = new Version(9, 9, 9, 9) };
+            Assert.Same(plugIn.GetType().Assembly, Assembly.Load(otherVersion));
         }
 
         [Fact]
