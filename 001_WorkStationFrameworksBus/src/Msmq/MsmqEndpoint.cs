@@ -45,7 +45,10 @@ namespace WorkStation.Frameworks.Bus.Msmq
             {
                 return false;
             }
-            return (new MessageQueue(this.Address)).GetAllMessages().Length > this.MaxMessageAlert;
+            using (var queue = new MessageQueue(this.Address))
+            {
+                return queue.GetAllMessages().Length > this.MaxMessageAlert;
+            }
         }
 
         public override bool Equals(object obj)
@@ -87,7 +90,7 @@ namespace WorkStation.Frameworks.Bus.Msmq
                     }
                     queue.
                         SetPermissions("Everyone",
-                        MessageQueueAccessRights.FullControl,
+                        MessageQueueAccessRights.WriteMessage,
                         AccessControlEntryType.Allow);
                 }
             }
