@@ -9,8 +9,8 @@ namespace WorkStation.Frameworks.Bus.Configuration
     {
         public IFilter CreatorFilter(string config)
         {
-            // Every "xml:" is removed, not just the prefix.
-            var configStr = config.Replace("xml:", "");
+            // Only the leading "xml:" is removed; callers have checked CanTranslate.
+            var configStr = config.Substring("xml:".Length);
 
             // Parts that are empty or whitespace are dropped, so "xml:a;;b" gives two paths, "a"
             // and "b".
