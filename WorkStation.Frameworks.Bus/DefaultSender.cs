@@ -27,7 +27,7 @@ namespace WorkStation.Frameworks.Bus
             // One transaction, taken from the first endpoint that needs one, covers writes to all
             // endpoints, including those that did not ask for it.
             var txEndpoint = endpoints.FirstOrDefault(v => v.IsNeedTransaction);
-            IChannel chanle;
+            IChannel channel;
             if (txEndpoint!=null)
             {
                 //采用第一个，估计可以控制所有EndPoint相符。
@@ -37,14 +37,14 @@ namespace WorkStation.Frameworks.Bus
                     {
                         // Each endpoint gets its own channel, disposed after its single write even
                         // when the write throws.
-                        chanle = point.GetChannel();
+                        channel = point.GetChannel();
                         try
                         {
-                            chanle.WriterMessage(context.Input);
+                            channel.WriterMessage(context.Input);
                         }
                         finally
                         {
-                            if (chanle != null) chanle.Dispose();
+                            if (channel != null) channel.Dispose();
                         }
                     }
                     // Reached only if every write succeeded; a failure on any endpoint leaves the
@@ -56,14 +56,14 @@ namespace WorkStation.Frameworks.Bus
             {
                 foreach (var point in endpoints)
                 {
-                    chanle = point.GetChannel();
+                    channel = point.GetChannel();
                     try
                     {
-                        chanle.WriterMessage(context.Input);
+                        channel.WriterMessage(context.Input);
                     }
                     finally
                     {
-                        if (chanle != null) chanle.Dispose();
+                        if (channel != null) channel.Dispose();
                     }
                 }
             }

@@ -106,11 +106,11 @@ namespace WorkStation.Frameworks.Bus
                         Task.WaitAll(_hanldeTasks.ToArray());
                         _token.ThrowIfCancellationRequested();
                     }
-                    var busComponmentManager = BusComponmentManager.MessageReader;
+                    var reader = BusComponmentManager.MessageReader;
                     object message = null;
                     try
                     {
-                        message = busComponmentManager.ReadMessage(this.Endpoint);
+                        message = reader.ReadMessage(this.Endpoint);
                     }
                     catch (Exception ex)
                     {

@@ -39,10 +39,10 @@ namespace WorkStation.Frameworks.Core
         {
             // Searches every assembly loaded in this domain. The matching type needs a public
             // parameterless constructor for Activator.CreateInstance.
-            var aaas = from v in AppDomain.CurrentDomain.GetAssemblies() 
+            var types = from v in AppDomain.CurrentDomain.GetAssemblies() 
                        select v.GetTypes().FirstOrDefault(i=>i.GetInterface(typeof(TInterface).FullName) == typeof(TInterface));
             
-          return func(Activator.CreateInstance(aaas.FirstOrDefault(v => v != null)) as TInterface);
+          return func(Activator.CreateInstance(types.FirstOrDefault(v => v != null)) as TInterface);
         }
         public delegate void CallMethodHandle(MethodArgsEntity entity);
     }

@@ -26,27 +26,27 @@ public static class ObjectExt
                 return (T)obj;
             }
             var type = obj.GetType();
-            var t1 = typeof(T);
+            var targetType = typeof(T);
 
-            if (t1.IsEnum)
+            if (targetType.IsEnum)
             {
                 // Parses obj.ToString() with case ignored, so both a name such as "red" and a
                 // numeric string such as "2" are accepted.
-                return (T)Enum.Parse(t1, obj.ToString(), true);
+                return (T)Enum.Parse(targetType, obj.ToString(), true);
             }
 
-            if (type.GetInterface(typeIConvertibleFullName) != null && t1.GetInterface(typeIConvertibleFullName) != null)
+            if (type.GetInterface(typeIConvertibleFullName) != null && targetType.GetInterface(typeIConvertibleFullName) != null)
             {
-                return (T)Convert.ChangeType(obj, t1);
+                return (T)Convert.ChangeType(obj, targetType);
             }
 
             var converter = TypeDescriptor.GetConverter(obj);
-            if (converter != null && converter.CanConvertTo(t1))
+            if (converter != null && converter.CanConvertTo(targetType))
             {
-                return (T)converter.ConvertTo(obj, t1);
+                return (T)converter.ConvertTo(obj, targetType);
             }
 
-            converter = TypeDescriptor.GetConverter(t1);
+            converter = TypeDescriptor.GetConverter(targetType);
             if (converter != null && converter.CanConvertFrom(type))
             {
                 return (T)converter.ConvertFrom(obj);

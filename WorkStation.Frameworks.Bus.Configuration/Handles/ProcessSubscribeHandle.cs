@@ -55,21 +55,21 @@ namespace WorkStation.Frameworks.Bus.Configuration.Handles
             });
 
             busConfiguration.Listeners.ListenerConfigs.Add(listenerConfiguration);
-            var endpointConifguration = busConfiguration.Endpoints.EndpointConfigs.FirstOrDefault(v => v.Name.Equals(receiveEndpointName));
+            var endpointConfiguration = busConfiguration.Endpoints.EndpointConfigs.FirstOrDefault(v => v.Name.Equals(receiveEndpointName));
 
-            if (endpointConifguration == null)
+            if (endpointConfiguration == null)
             {
-                endpointConifguration = new EndpointConfiguration()
+                endpointConfiguration = new EndpointConfiguration()
                 {
                     Name = receiveEndpointName,
                     Setting = msg.ReceiveQueue
                 };
 
-                busConfiguration.Endpoints.EndpointConfigs.Add(endpointConifguration);
+                busConfiguration.Endpoints.EndpointConfigs.Add(endpointConfiguration);
             }
             else
             {
-                endpointConifguration.Setting = msg.ReceiveQueue;
+                endpointConfiguration.Setting = msg.ReceiveQueue;
             }
 
             Frameworks.Configuration.ConfigurationManager.SaveConfigurationToFile(setting);

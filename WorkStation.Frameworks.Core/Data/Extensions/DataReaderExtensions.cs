@@ -31,8 +31,8 @@ namespace WorkStation.Frameworks.Core.Data.Extensions
             while (reader.Read())
             {
                 TEntity entity = Activator.CreateInstance<TEntity>();
-                var properyties = entity.GetType().GetProperties();
-                foreach (PropertyInfo property in properyties)
+                var properties = entity.GetType().GetProperties();
+                foreach (PropertyInfo property in properties)
                 {
                     if (HasColumn(reader,property.Name))
                     {

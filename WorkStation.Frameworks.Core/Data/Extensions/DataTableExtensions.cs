@@ -23,8 +23,8 @@ namespace WorkStation.Frameworks.Core.Data.Extensions
             foreach (DataRow row in sTable.Rows)
             {
                 TEntity entity = Activator.CreateInstance<TEntity>();
-                var properyties = entity.GetType().GetProperties();
-                foreach (PropertyInfo property in properyties)
+                var properties = entity.GetType().GetProperties();
+                foreach (PropertyInfo property in properties)
                 {
 
                     if (sTable.Columns.Cast<DataColumn>().SingleOrDefault(v => v.ColumnName.Equals(property.Name)) != null)
