@@ -70,7 +70,7 @@ namespace WorkStation.Frameworks.Bus.Configuration
 
             var sender = BusComponmentManager.MessageSender;
             var context = new BusActionContext() {Bus = bus};
-            ((ActionContext)context).Input = subscribeMessage;
+            context.Input = subscribeMessage;
             // Exactly one endpoint, the remote system queue, receives the request.
             sender.SendMessage(new List<IEndpoint> {sourceSystemQueue}, context);
 

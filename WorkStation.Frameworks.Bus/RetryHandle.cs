@@ -27,7 +27,7 @@ namespace WorkStation.Frameworks.Bus
                 if (handle != null)
                 {
                     context.Input = errorMessage.Message;
-                    return handle.Handle(context as ActionContext);
+                    return handle.Handle(context);
                 }
             }
             return new SuccessMessageHandleResult(context.Input, "");

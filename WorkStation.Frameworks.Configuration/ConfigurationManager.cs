@@ -94,7 +94,7 @@ namespace WorkStation.Frameworks.Configuration
             try
             {
                 return _CONFIGS.GetOrAdd(name,
-                                        v => (_FACTORY[v].Item2 == null ? new Func<string, string, object>((confgName, configPath) => CreateConfiguration<TConfiguration>(confgName, configPath))(v, _FACTORY[v].Item1) : _FACTORY[v].Item2(v, _FACTORY[v].Item1)) as TConfiguration) as TConfiguration;
+                                        v => _FACTORY[v].Item2 == null ? CreateConfiguration<TConfiguration>(v, _FACTORY[v].Item1) : _FACTORY[v].Item2(v, _FACTORY[v].Item1) as TConfiguration) as TConfiguration;
             }
             catch (Exception ex)
             {
@@ -105,8 +105,7 @@ namespace WorkStation.Frameworks.Configuration
         public static TConfiguration CreateConfiguration<TConfiguration>(string name, string path)
                where TConfiguration : class
         {
-            TConfiguration config = XmlUtil.DeserializeSchemaObjectFromFile<TConfiguration>(path);
-            return config;
+            return XmlUtil.DeserializeSchemaObjectFromFile<TConfiguration>(path);
         }
 
         /// <summary>

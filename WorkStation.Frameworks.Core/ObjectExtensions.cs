@@ -25,8 +25,7 @@ namespace WorkStation.Frameworks.Core
                     BinaryFormatter binaryFormatter = new BinaryFormatter();
                     binaryFormatter.Serialize(ms, value);
                     ms.Seek(0, SeekOrigin.Begin);
-                    var tempObject = (T)binaryFormatter.Deserialize(ms);
-                    return tempObject;
+                    return (T)binaryFormatter.Deserialize(ms);
                 }
                 finally
                 {

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using WorkStation.Frameworks.Configuration;
 using WorkStation.Frameworks.PlugIn.SetupHandle;
@@ -33,9 +32,8 @@ namespace WorkStation.Frameworks.PlugIn.Extensions
         /// <param name="context">安装上下文</param>
         protected override void SetupExtension(PlugInExtension extension, BasePlugIn plugIn, InstallContext context)
         {
-            // Args must be a dictionary holding the finder under the full name of IPlugInFinder;
-            // the cast throws otherwise.
-            var args = (Dictionary<string, object>)context.Args;
+            // Args must hold the finder under the full name of IPlugInFinder.
+            var args = context.Args;
             var finder = args[typeof(IPlugInFinder).FullName] as IPlugInFinder;
             // The extension's Value is the config file path relative to the module's bin folder.
             var configFile = finder.PlugInFolder + "\\" + plugIn.Descriptor.BinPath + "\\" + extension.Value;

@@ -23,13 +23,11 @@ namespace WorkStation.Frameworks.PlugIn
         {
             // Order matters: files are filtered before loading, and Install runs only after the
             // plug-in object and its assemblies exist.
-            BasePlugIn plugIn = null;
-
             //获取插件使用的文件
             var files = PreparePlugInFiles(context, descriptor);
 
             //载入使用的文件集合
-            plugIn = LoadPlugInFiles(files, context, descriptor);
+            var plugIn = LoadPlugInFiles(files, context, descriptor);
 
             //安装插件
             InstallCore(plugIn, context);

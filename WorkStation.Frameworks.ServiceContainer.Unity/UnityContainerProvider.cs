@@ -25,8 +25,7 @@ namespace WorkStation.Frameworks.ServiceContainer.Unity
                 config.Configure(container);
             }
 
-            var locator = new UnityServiceLocator(container);
-            return locator;
+            return new UnityServiceLocator(container);
         }
     }
 }

@@ -64,7 +64,7 @@ namespace WorkStation.Frameworks.Bus.Msmq
             if (msmqEndpoint.IsSynchronization)
             {
                 setting.Append(";");
-                setting.Append(string.Format("{0}=", _isSynchronizationKey.ToString()));
+                setting.Append(string.Format("{0}=", _isSynchronizationKey));
                 setting.Append("true");
             }
 

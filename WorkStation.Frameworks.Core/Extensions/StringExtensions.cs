@@ -100,7 +100,7 @@ namespace WorkStation.Frameworks.Core.Extensions
                     key = key.Substring(0, 8);
                 }
             }
-            if (iv.Length != 8 && iv.Length != 8)
+            if (iv.Length != 8)
             {
                 if (iv.Length < 8)
                 {
@@ -191,7 +191,7 @@ namespace WorkStation.Frameworks.Core.Extensions
                     key = key.Substring(0, 8);
                 }
             }
-            if (iv.Length != 8 && iv.Length != 8)
+            if (iv.Length != 8)
             {
                 if (iv.Length < 8)
                 {

@@ -26,9 +26,7 @@ namespace WorkStation.Frameworks.Core.Reflection
         /// <param name="typeName">需要创建的类型名程</param>
         public static TObject CreateObject<TObject>(string typeName) where TObject : class
         {
-            TObject _object = null;
-            _object = GetAssemblyByType(typeName)?.CreateInstance(typeName) as TObject;
-            return _object;
+            return GetAssemblyByType(typeName)?.CreateInstance(typeName) as TObject;
         }
 
         /// <summary>
@@ -38,18 +36,14 @@ namespace WorkStation.Frameworks.Core.Reflection
         /// <param name="parameters">构造函数的参数</param>
         public static TObject CreateObject<TObject>(string typeName, params object[] parameters) where TObject : class
         {
-            TObject _object = null;
-            _object = GetAssemblyByType(typeName)?.CreateInstance(typeName, true, BindingFlags.CreateInstance, null, parameters, null, null) as TObject;
-            return _object;
+            return GetAssemblyByType(typeName)?.CreateInstance(typeName, true, BindingFlags.CreateInstance, null, parameters, null, null) as TObject;
         }
 
 
         public static TObject CreateObject<TObject>(string typeName, string assemblyName) where TObject : class
         {
-            TObject _object = null;
             var assembly = GetAssembly(assemblyName);
-            _object = assembly.CreateInstance(typeName) as TObject;
-            return _object;
+            return assembly.CreateInstance(typeName) as TObject;
         }
 
         /// <summary>

@@ -26,8 +26,7 @@ namespace WorkStation.Frameworks.Core.Util
             {
                 BinSerializeObject(ms, obj);
                 ms.Seek(0, SeekOrigin.Begin);
-                TObject result = BinDeserializeObject<TObject>(ms);
-                return result;
+                return BinDeserializeObject<TObject>(ms);
             }
         }
 

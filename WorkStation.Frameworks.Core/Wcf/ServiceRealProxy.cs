@@ -30,31 +30,31 @@ namespace WorkStation.Frameworks.Core.Wcf
         /// </summary>
         public override IMessage Invoke(IMessage msg)
         {
-            T t = ServiceProxyFactory.CreateChannel<T>(_endpointName);
+            T channel = ServiceProxyFactory.CreateChannel<T>(_endpointName);
             IMethodCallMessage callMessage = (IMethodCallMessage)msg;
             IMethodReturnMessage returnMessage = null;
-            object[] args = Array.CreateInstance(typeof(object), callMessage.Args.Length) as object[];
+            object[] args = new object[callMessage.Args.Length];
             callMessage.Args.CopyTo(args, 0);
             try
             {
-                object result = callMessage.MethodBase.Invoke(t, args);
+                object result = callMessage.MethodBase.Invoke(channel, args);
                 returnMessage = new ReturnMessage(result, args, args.Length, callMessage.LogicalCallContext, callMessage);
-                ((ICommunicationObject)t).Close();
+                ((ICommunicationObject)channel).Close();
             }
             catch (CommunicationException ex)
             {
-                ((ICommunicationObject)t).Abort();
+                ((ICommunicationObject)channel).Abort();
                 returnMessage = new ReturnMessage(ex, callMessage);
             }
             catch (TimeoutException ex)
             {
-                ((ICommunicationObject)t).Abort();
+                ((ICommunicationObject)channel).Abort();
                 returnMessage = new ReturnMessage(ex, callMessage);
             }
             catch (Exception ex)
             {
                 // Whatever the inner exception, the channel is released.
-                ((ICommunicationObject)t).Abort();
+                ((ICommunicationObject)channel).Abort();
                 if (ex.InnerException != null)
                 {
                     returnMessage = new ReturnMessage(ex.InnerException, callMessage);
