@@ -12,7 +12,6 @@ namespace WorkStation.Frameworks.Bus
     public class DefaultSender : ISender
     {
         #region ISender 成员
-        #region IMessageSender 成员
 
         /// <summary>
         /// Writes the same context input to every endpoint; all endpoints must share one concrete
@@ -69,7 +68,6 @@ namespace WorkStation.Frameworks.Bus
             }
         }
 
-        #endregion
         #endregion
 
     }
